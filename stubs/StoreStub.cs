@@ -72,8 +72,7 @@ namespace Evritra.IdeaLife.Stubs
                     {
                         reply = Reply(method, context.Request.QueryString);
                     }
-                    response.StatusCode = reply == null ? 404 : 200;
-                    byte[] body = Encoding.UTF8.GetBytes(reply ?? string.Empty);
+                    byte[] body = Encoding.UTF8.GetBytes(reply);
                     response.ContentType = "text/xml; charset=utf-8";
                     response.OutputStream.Write(body, 0, body.Length);
                 }
@@ -91,8 +90,6 @@ namespace Evritra.IdeaLife.Stubs
             StringBuilder list = new StringBuilder();
             switch (method)
             {
-                case "":
-                    return string.Empty;
                 case "GetUserDownloadedSoftwareHistory":
                     foreach (XmlElement download in Elements("Download", "UserID", userId))
                     {
@@ -132,7 +129,7 @@ namespace Evritra.IdeaLife.Stubs
                     }
                     return "<Root><Items>" + list + "</Items></Root>";
                 default:
-                    return null;
+                    return string.Empty;
             }
         }
 

@@ -10,11 +10,6 @@ namespace Evritra.IdeaLife.Tests
 {
     public class BusinessManagerTests : StoreTest
     {
-        private static DownloadedSoftware Find(List<DownloadedSoftware> list, string softwareId)
-        {
-            return list.Find(delegate(DownloadedSoftware item) { return item.SoftwareID == softwareId; });
-        }
-
         [Fact]
         public void MyAppsMergesHistoryLocalRecordsAndRegistry()
         {

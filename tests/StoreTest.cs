@@ -28,12 +28,12 @@ namespace Evritra.IdeaLife.Tests
         }
 
         /// <summary>
-        /// A local record of a release of the stand-in's store.xml: 101 PhotoTool, 201 NoteBook or 301 Chess.
+        /// A local record of a release of the stand-in's store.xml: 101 PhotoTool (with its GUID), 201 NoteBook or 301 Chess.
         /// </summary>
         protected static string Record(string userId, string softwareId, string softStatus, string updateStatus, string mac = null)
         {
             string name = softwareId == "101" ? "PhotoTool" : softwareId == "201" ? "NoteBook" : "Chess";
-            string guid = softwareId == "101" ? PhotoGuid : softwareId == "301" ? "{16fd2706-8baf-433b-82eb-8c7fada847da}" : string.Empty;
+            string guid = softwareId == "101" ? PhotoGuid : string.Empty;
             return string.Format("<Software><Mac>{0}</Mac><UserID>{1}</UserID><SoftwareID>{2}</SoftwareID><SoftwareName>{3}</SoftwareName><SoftwareGuid>{4}</SoftwareGuid><Version>1.0</Version><SavePath>{1}{2}.exe</SavePath><SoftStatus>{5}</SoftStatus><UpdateSoftStatues>{6}</UpdateSoftStatues></Software>", mac ?? HardwareHelper.GetLocalMac(), userId, softwareId, name, guid, softStatus, updateStatus);
         }
 

@@ -14,11 +14,8 @@ namespace Evritra.IdeaLife.Common
         /// </summary>
         public static T GetData<T>(string key)
         {
-            lock (cache)
-            {
-                object value;
-                return cache.TryGetValue(key, out value) ? (T)value : default(T);
-            }
+            object value;
+            return cache.TryGetValue(key, out value) ? (T)value : default(T);
         }
 
         /// <summary>
@@ -26,10 +23,7 @@ namespace Evritra.IdeaLife.Common
         /// </summary>
         public static void Add(string key, object value)
         {
-            lock (cache)
-            {
-                cache[key] = value;
-            }
+            cache[key] = value;
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Evritra.IdeaLife.Common
                 {
                     using (RegistryKey key = uninstall.OpenSubKey(name))
                     {
-                        string displayName = key == null ? null : key.GetValue("DisplayName") as string;
+                        string displayName = key.GetValue("DisplayName") as string;
                         if (!string.IsNullOrEmpty(displayName))
                         {
                             list.Add(new RegistrySoftwareInfo { SoftwareGuid = name, DisplayName = displayName, DisplayVersion = key.GetValue("DisplayVersion") as string });

@@ -15,8 +15,6 @@ namespace Evritra.IdeaLife.Common.CommonWindows
         {
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterScreen;
-            MaximizeBox = false;
-            MinimizeBox = false;
             ClientSize = new Size(360, 120);
             Controls.Add(new Label { Text = message, Location = new Point(12, 12), Size = new Size(336, 60) });
             if (mode == PromptMessageMode.Ask)
