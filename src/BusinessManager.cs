@@ -215,14 +215,19 @@ namespace Evritra.IdeaLife.Business
                     {
                         DownloadedSoftware downloaded = GetSoftDownload(history.SoftwareID);
 
-                        // Both versions must be non-empty before parsing; when the installed
+                        // Both versions must be non-empty and parse as versions; when the installed
                         // version is higher than the recorded one, the server is told through
-                        // UpdateDownloadID and the program is left out of the update query, since
-                        // it is newer than what was downloaded.
-                        if (!string.IsNullOrEmpty(regiSoft.DisplayVersion) && !string.IsNullOrEmpty(history.Version) && new Version(regiSoft.DisplayVersion) > new Version(history.Version))
+                        // UpdateDownloadID if it has a download record, and the program is left out
+                        // of the update query, since it is newer than what was downloaded.
+                        Version installedVersion;
+                        Version historyVersion;
+                        if (!string.IsNullOrEmpty(regiSoft.DisplayVersion) && !string.IsNullOrEmpty(history.Version) && Version.TryParse(regiSoft.DisplayVersion, out installedVersion) && Version.TryParse(history.Version, out historyVersion) && installedVersion > historyVersion)
                         {
                             ServiceProxy.ServiceProxy proxy = new ServiceProxy.ServiceProxy();
-                            proxy.UpdateDownloadID(downloaded.SoftwareID, userId);
+                            if (downloaded != null)
+                            {
+                                proxy.UpdateDownloadID(downloaded.SoftwareID, userId);
+                            }
                         }
                         else
                         {

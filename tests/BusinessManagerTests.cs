@@ -44,6 +44,8 @@ namespace Evritra.IdeaLife.Tests
         [Fact]
         public void NewerInstalledVersionIsReportedAndNotQueried()
         {
+            Install("notebook", "NoteBook", "3.1 beta");
+            Assert.Equal("201", BusinessManager.GetUpdateData("bob")[0].SoftwareID);
             Install(PhotoGuid, "PhotoTool", "2.0");
 
             Assert.Empty(BusinessManager.GetUpdateData("dave"));
