@@ -440,7 +440,7 @@ namespace Evritra.IdeaLife.Business
                 List<Control> downloadingUpControls = new List<Control>();
                 foreach (Control con in MyUpdateControl.UpdateDataControls)
                 {
-                    if (((Evritra.IdeaLife.Common.Controls.UpdateDataControl)con).Downloading)
+                    if (((UpdateDataControl)con).Downloading)
                     {
                         downloadingUpControls.Add(con);
                     }
@@ -461,7 +461,7 @@ namespace Evritra.IdeaLife.Business
                         }
                         foreach (Control con in downloadingUpControls)
                         {
-                            ((Evritra.IdeaLife.Common.Controls.UpdateDataControl)con).btnStop_Click(null, null);
+                            ((UpdateDataControl)con).btnStop_Click(null, null);
                         }
                     }
                     else
