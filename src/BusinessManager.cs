@@ -69,9 +69,7 @@ namespace Evritra.IdeaLife.Business
             ServiceProxy.ServiceProxy proxy = new ServiceProxy.ServiceProxy();
             string downloadedSoftXML = proxy.GetUserDownloadedSoftwareHistory(userId);
 
-            List<DownloadedSoftware> history = XMLHelper.XMLToEntityList<DownloadedSoftware>(downloadedSoftXML, "root/UserDownloadedSoftware/SoftwareList/Software");
-
-            return history;
+            return XMLHelper.XMLToEntityList<DownloadedSoftware>(downloadedSoftXML, "root/UserDownloadedSoftware/SoftwareList/Software");
         }
 
         private static List<DownloadedSoftware> GetDownloadedSoftwarelistLocal(string userID)
@@ -375,8 +373,7 @@ namespace Evritra.IdeaLife.Business
             {
                 return null;
             }
-            DownloadedSoftware downloaded = DownloadedSoftXMLHelper.XMLToEntityDownloadedSoft(downloadedSoftXML);
-            return downloaded;
+            return DownloadedSoftXMLHelper.XMLToEntityDownloadedSoft(downloadedSoftXML);
         }
 
         /// <summary>
@@ -410,8 +407,7 @@ namespace Evritra.IdeaLife.Business
 
         public static List<DownloadedSoftware> GetAllUserLocalDownloadedSoftwarelist()
         {
-            List<DownloadedSoftware> list = DownloadedSoftXMLHelper.GetDownloadedSoftListByUserFromLocal("AllUser", HardwareHelper.GetLocalMac());
-            return list;
+            return DownloadedSoftXMLHelper.GetDownloadedSoftListByUserFromLocal("AllUser", HardwareHelper.GetLocalMac());
         }
 
         #endregion   
